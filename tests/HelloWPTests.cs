@@ -1,5 +1,7 @@
 using System;
+using System.IO;
 using System.Linq;
+using System.Web.UI;
 using System.Web.UI.WebControls.WebParts;
 using CyroZa.HelloWebPart;
 using CyroZa.HelloWebPart.HelloWP;
@@ -26,6 +28,21 @@ namespace HelloWebPart.Tests
             return new HelloWP { ID = "helloWP" };
         }
 
+        /// <summary>
+        /// A page's writer that, like most writers, closes what it writes to once disposed.
+        /// </summary>
+        private class PageWriter : HtmlTextWriter
+        {
+            public PageWriter(TextWriter output) : base(output)
+            {
+            }
+
+            protected override void Dispose(bool disposing)
+            {
+                InnerWriter.Close();
+            }
+        }
+
         private static UserProfileManager Profiles()
         {
             return new UserProfileManager(SPServiceContext.GetContext(_site));
@@ -50,6 +67,19 @@ namespace HelloWebPart.Tests
             string expected = greetings[hour < 12 ? 0 : hour < 18 ? 1 : 2];
             Assert.Equal(new[] { expected }, greetings.Where(g => html.Contains(g + " Asha Kumar/Asha/Kumar")));
             Assert.Contains("&lt;b&gt;Asha Kumar of Sales&lt;/b&gt;", html);
+
+            // The page goes on writing after the web part, into the same writer.
+            StringWriter page = new StringWriter();
+            HtmlTextWriter pageWriter = new PageWriter(page);
+            try
+            {
+                part.RenderControl(pageWriter);
+            }
+            catch (NotImplementedException)
+            {
+            }
+            pageWriter.Write("</body>");
+            Assert.EndsWith("</table>" + Environment.NewLine + "</body>", page.ToString());
         }
 
         [Fact]

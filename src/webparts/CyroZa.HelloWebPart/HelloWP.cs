@@ -251,10 +251,7 @@ namespace CyroZa.HelloWebPart.HelloWP
 
                 htmlOut.AppendLine("</tr>");
                 htmlOut.AppendLine("</table>");
-                using (writer)
-                {
-                    writer.Write(htmlOut.ToString());
-                }
+                writer.Write(htmlOut.ToString());
             }
             catch (Exception exp)
             {
