@@ -78,20 +78,28 @@ namespace HelloHost
         }
 
         /// <summary>
-        /// Renders a control into a fresh writer; Mono's WebPart.Direction throws NotImplementedException
-        /// once the web part's own output is written.
+        /// Renders a control into a fresh writer.
         /// </summary>
         public static string Render(Control control)
         {
             StringWriter output = new StringWriter();
+            Render(control, new HtmlTextWriter(output));
+            return output.ToString();
+        }
+
+        /// <summary>
+        /// Renders a control into the page's writer; Mono's WebPart.Direction throws NotImplementedException
+        /// once the web part's own output is written.
+        /// </summary>
+        public static void Render(Control control, HtmlTextWriter writer)
+        {
             try
             {
-                control.RenderControl(new HtmlTextWriter(output));
+                control.RenderControl(writer);
             }
             catch (NotImplementedException)
             {
             }
-            return output.ToString();
         }
     }
 }

@@ -61,25 +61,18 @@ namespace HelloWebPart.Tests
             part.MsgToDisplay = "<b>[FirstName] [LastName] of [SiteName]</b>";
             int hour = DateTime.Now.Hour;
 
-            string html = Render(part);
+            // The page goes on writing after the web part, into the same writer.
+            StringWriter page = new StringWriter();
+            HtmlTextWriter pageWriter = new PageWriter(page);
+            Render(part, pageWriter);
+            pageWriter.Write("</body>");
+            string html = page.ToString();
 
             string[] greetings = { "Morning", "Afternoon", "Evening" };
             string expected = greetings[hour < 12 ? 0 : hour < 18 ? 1 : 2];
             Assert.Equal(new[] { expected }, greetings.Where(g => html.Contains(g + " Asha Kumar/Asha/Kumar")));
             Assert.Contains("&lt;b&gt;Asha Kumar of Sales&lt;/b&gt;", html);
-
-            // The page goes on writing after the web part, into the same writer.
-            StringWriter page = new StringWriter();
-            HtmlTextWriter pageWriter = new PageWriter(page);
-            try
-            {
-                part.RenderControl(pageWriter);
-            }
-            catch (NotImplementedException)
-            {
-            }
-            pageWriter.Write("</body>");
-            Assert.EndsWith("</table>" + Environment.NewLine + "</body>", page.ToString());
+            Assert.EndsWith("</table>" + Environment.NewLine + "</body>", html);
         }
 
         [Fact]
