@@ -36,7 +36,7 @@ namespace CyroZa.HelloWebPart.HelloWP
         protected string _cssBackground = "background:#CED8F6; border : 1px solid #0072bc ; margin : 5px ; margin-bottom:0;";
         protected string _cssImage = "border:solid 2px #ffffff;-moz-box-shadow:1px 1px 1px  #666;-webkit-box-shadow:1px 1px 1px #666;box-shadow:1px 1px 1px #666;line-height:17px;margin:5px; height:60px; width:50px;";
         protected string _imageColWidth = "55px";
-        protected string _defautlUserImage = "";
+        protected string _defaultUserImage = "";
         protected string _userFirstName = "";
         protected string _userLastName = "";
 
@@ -145,8 +145,8 @@ namespace CyroZa.HelloWebPart.HelloWP
         Personalizable]
         public string DefaultImagePath
         {
-            get { return _defautlUserImage; }
-            set { _defautlUserImage = value; }
+            get { return _defaultUserImage; }
+            set { _defaultUserImage = value; }
         }
 
 
@@ -224,8 +224,8 @@ namespace CyroZa.HelloWebPart.HelloWP
 
                 if (string.IsNullOrEmpty(userImage))
                 {
-                    if (string.IsNullOrEmpty(_defautlUserImage)) userImage = "/_layouts/images/PERSON.GIF";
-                    else userImage = _defautlUserImage;
+                    if (string.IsNullOrEmpty(_defaultUserImage)) userImage = "/_layouts/images/PERSON.GIF";
+                    else userImage = _defaultUserImage;
                 }
 
                 /*****Table CSS ***/
