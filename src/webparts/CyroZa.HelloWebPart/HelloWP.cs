@@ -289,11 +289,10 @@ namespace CyroZa.HelloWebPart.HelloWP
         private string getUserImageFromUserProfile(string loginName, string userDisplayName)
         {
             
-             SPSecurity.CodeToRunElevated elevatedGetUserProfile = null;
             string imagePath = "";
                 try
                 {
-                    elevatedGetUserProfile = new SPSecurity.CodeToRunElevated(delegate()
+                    SPSecurity.RunWithElevatedPrivileges(delegate()
                         {
                             using (SPSite currentSite = new SPSite(SPContext.Current.Web.Site.RootWeb.Url))
                             {
@@ -307,7 +306,6 @@ namespace CyroZa.HelloWebPart.HelloWP
                                 imagePath= Convert.ToString(profile["PictureURL"].Value);
                             }
                         });
-                    SPSecurity.RunWithElevatedPrivileges(elevatedGetUserProfile);
                 }
                 catch
                 {
